@@ -262,7 +262,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 textInfo[0].text = newString;
                                 alcH = 1;
                                 //再帰呼び出し
-                                TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp);
+                                TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp, isMetaDraw);
                                 if (after.Length == 0) return;
                                 strDraw = textInfo[0].text = after;
                                 i = -1;

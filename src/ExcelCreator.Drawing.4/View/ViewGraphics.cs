@@ -1287,7 +1287,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			// 座標変換行列
 			float[] affine = viewGraphics.Transform.Elements;
 			// クリッピング領域
-			RectangleF rcclip = viewGraphics.ClipBounds;
+			RectangleF rcclip = this.GetDrawArea(this.ConvertPagePoints(this.GetRectPoints(viewGraphics.ClipBounds), affine));
 
 			// View(ワールド)座標->シート(ページ)変換
 			PointF[] pagePoints = this.ConvertPagePoints(points, affine);
