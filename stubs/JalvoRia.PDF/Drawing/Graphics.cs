@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
-using PdfSharp.Snippets.Font;
 using GdiMatrix = System.Drawing.Drawing2D.Matrix;
 
 namespace JalvoRia.PDF.Drawing
@@ -35,13 +34,13 @@ namespace JalvoRia.PDF.Drawing
 		private Region clip;
 
 		/// <summary>
-		/// PDFsharpのフォント解決（Linuxにはシステムのフォントがないため、パッケージ同梱のものを使う）
+		/// PDFsharpのフォント解決（Linuxにはシステムのフォントがないため、IPA Pゴシックのファイルを使う）
 		/// </summary>
 		static Graphics()
 		{
 			if (GlobalFontSettings.FontResolver == null)
 			{
-				GlobalFontSettings.FontResolver = new FailsafeFontResolver();
+				GlobalFontSettings.FontResolver = new IpaFontResolver();
 			}
 		}
 
@@ -164,11 +163,11 @@ namespace JalvoRia.PDF.Drawing
 		}
 
 		/// <summary>
-		/// 点を左上（StringFormatの揃えに従う）として文字列を描く
+		/// 点を左上（StringFormatの揃えに従う）として文字列を描く（System.Drawingと同じく'\0'の前まで）
 		/// </summary>
 		public void DrawString(string s, Font font, Brush brush, float x, float y, StringFormat format)
 		{
-			this.Paint(g => g.DrawString(s, ToXFont(font), ToBrush(brush), new XRect(x, y, 0, 0), ToXFormat(format)));
+			this.Paint(g => g.DrawString(s.Split('\0')[0], ToXFont(font), ToBrush(brush), new XRect(x, y, 0, 0), ToXFormat(format)));
 		}
 
 		public void DrawString(string s, Font font, Brush brush, RectangleF rect)
@@ -177,7 +176,7 @@ namespace JalvoRia.PDF.Drawing
 		}
 
 		/// <summary>
-		/// 矩形の中に（StringFormatの揃えに従って）文字列を描き、矩形で切り取る
+		/// 矩形の中に（StringFormatの揃えに従って）'\0'の前までの文字列を描き、矩形で切り取る
 		/// </summary>
 		public void DrawString(string s, Font font, Brush brush, RectangleF rect, StringFormat format)
 		{
@@ -185,7 +184,7 @@ namespace JalvoRia.PDF.Drawing
 			this.Paint(g =>
 			{
 				g.IntersectClip(area);
-				g.DrawString(s, ToXFont(font), ToBrush(brush), area, ToXFormat(format));
+				g.DrawString(s.Split('\0')[0], ToXFont(font), ToBrush(brush), area, ToXFormat(format));
 			});
 		}
 
