@@ -84,18 +84,21 @@ namespace JalvoRia.ExcelCreator.Xlsx
             int mx = m.Width;
             int my = m.Height;
             int lineCount = 0;
-            int[] nTop = new int[1024];     // 各行の文字列の先頭indexを記録
-            int[] nCount = new int[1024];   // 各行の文字列の文字数を記録
-            int[] nGap = new int[1024];
-            int[] nCharWidth = new int[1024];
-            int[] nWidth = new int[1024];
-            int[] nWordWidth = new int[1024];
-            int[] nLWidth = new int[1024];
-            int[] nHeight = new int[1024];
-            int[] jusCount = new int[1024];
-            int[] nULine = new int[1024];
-            int[] nScript = new int[1024];
-            Size[][] psize = new Size[1024][];
+            int lineMax = count + 1;        // 行数の上限（全文字数 + 1）
+            for (i = 0; i < count; i++)
+                lineMax += textInfo[i].text.Length;
+            int[] nTop = new int[lineMax];     // 各行の文字列の先頭indexを記録
+            int[] nCount = new int[lineMax];   // 各行の文字列の文字数を記録
+            int[] nGap = new int[lineMax];
+            int[] nCharWidth = new int[lineMax];
+            int[] nWidth = new int[lineMax];
+            int[] nWordWidth = new int[lineMax];
+            int[] nLWidth = new int[lineMax];
+            int[] nHeight = new int[lineMax];
+            int[] jusCount = new int[lineMax];
+            int[] nULine = new int[lineMax];
+            int[] nScript = new int[lineMax];
+            Size[][] psize = new Size[lineMax][];
             Color color = Color.Black;
             string strDraw = "";
 
@@ -185,6 +188,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 {
                     nWidth[cnst] = (int)graphics.GetTextSize(textInfo[cnst].text, newFont);
                 }
+                newFont.Dispose();
             }
 
             isInsert = true;
@@ -196,7 +200,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
             {
                 if (psize[lineCount] == null)
                 {
-                    psize[lineCount] = new Size[((isComp == false) ? strDraw.Length : 1024)];
+                    psize[lineCount] = new Size[((isComp == false) ? strDraw.Length : Math.Max(strDraw.Length, 1024))];
                 }
 
                 c = strDraw[i];
@@ -263,7 +267,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 alcH = 1;
                                 //再帰呼び出し
                                 TextOut(textInfo, 1, org, rc, alcO97, alcV, alcK, alcH, fSFit, sIdnt, clip, angle, isComp, isMetaDraw);
-                                if (after.Length == 0) return;
+                                if (after.Length == 0)
+                                {
+                                    oldFont.Dispose();
+                                    sf.Dispose();
+                                    return;
+                                }
                                 strDraw = textInfo[0].text = after;
                                 i = -1;
                                 tx = 0;
@@ -1172,6 +1181,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                                             clip.Width - clip.X + 1, clip.Height - clip.Y + 1));
                                     newRegion.Intersect(oldRegion);
                                     graphics.SetClip(newRegion, CombineMode.Replace);
+                                    newRegion.Dispose();
 
                                     int dx = 0;
                                     int dy = 0;
@@ -1190,6 +1200,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         Matrix matrix = new Matrix();
                                         matrix.RotateAt((float)angle1, point1, MatrixOrder.Prepend);
                                         graphics.Transform = matrix;
+                                        matrix.Dispose();
                                         dx = (int)(offset.X * Math.Cos(-angle1 * dblPai / 180) -
                                                         offset.Y * Math.Sin(-angle1 * dblPai / 180));
                                         dy = (int)(offset.X * Math.Sin(-angle1 * dblPai / 180) +
@@ -1198,8 +1209,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     if (graphics.GraphicsMode == GraphicsMode.Pdf)
                                     {
                                         size = (int)(oldFont.Size * 72f / dpiY);
-                                        GetFontObject(oldFont.Name, (float)((size > 0) ? size : 1), oldFont.Style);
+                                        GetFontObject(oldFont.Name, (float)((size > 0) ? size : 1), oldFont.Style).Dispose();
                                     }
+                                    SolidBrush brush = new SolidBrush(color);
                                     if (fGridFix && oldfULine == 0)
                                     {//　固定ピクセル数で高速描画
                                         string strWords = tstr.Substring(t);
@@ -1208,7 +1220,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                             if (graphics.GraphicsMode == GraphicsMode.Pdf
                                             || strWords.Length != strWords.Trim().Length)
                                             {
-                                                graphics.DrawString(strWords, oldFont, new SolidBrush(color),
+                                                graphics.DrawString(strWords, oldFont, brush,
                                                     (vposX + dx), (vposY + dy));
                                             }
                                             else
@@ -1222,13 +1234,14 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                                 {
                                                     if (vposX < rc.X) vposX = rc.X;
                                                 }
-                                                graphics.DrawString(strWords, oldFont, new SolidBrush(color),
+                                                graphics.DrawString(strWords, oldFont, brush,
                                                         (vposX + dx), (vposY + dy), strFormat);
+                                                strFormat.Dispose();
                                             }
                                         }
                                         else
                                         {
-                                            graphics.DrawString(strWords, oldFont, new SolidBrush(color),
+                                            graphics.DrawString(strWords, oldFont, brush,
                                                 (vposX + dx), (vposY + dy));
                                         }
                                         isContinue = false;                       // 高速描画のここは強制終了
@@ -1242,7 +1255,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         }
                                         if (!isMetaDraw)
                                         {
-                                            graphics.DrawString(textStr, oldFont, new SolidBrush(color), (vposX + dx), (vposY + dy));
+                                            graphics.DrawString(textStr, oldFont, brush, (vposX + dx), (vposY + dy));
                                         }
                                         else
                                         {
@@ -1274,13 +1287,15 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                                             if (posX > clip.X && vposX + dx < clip.Width && vposY + dy + m.Height > clip.Y && vposY + dy < clip.Height)
                                             {
-                                                graphics.DrawString(textStr, oldFont, new SolidBrush(color), (vposX + dx), (vposY + dy));
+                                                graphics.DrawString(textStr, oldFont, brush, (vposX + dx), (vposY + dy));
                                             }
                                         }
                                     }
 
+                                    brush.Dispose();
                                     if ((angle1 != 0))
                                         graphics.Transform = oldMatrix;
+                                    oldMatrix.Dispose();
                                     if ((olsfStyle) != 0)
                                     {
                                         double dblX = System.Math.Atan((double)((linePoints[1].Y - linePoints[0].Y)) /
@@ -1308,6 +1323,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         linePoints[0] = linePoints[1];
                                     }
                                     graphics.ResetClip(oldRegion, CombineMode.Replace);
+                                    oldRegion.Dispose();
                                     if (!isContinue) break;
                                 }
 

@@ -143,6 +143,19 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         [Fact]
+        public void ShapeTextOfOneLineLongerThan1024CharactersIsDrawn()
+        {
+            using (Bitmap bitmap = new Bitmap(240, 120))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                Draw draw = new Draw(new ViewGraphics(g, GraphicsMode.Graphics), new Document(), 96, 96, 100);
+                draw.TextOut(new[] { new TextInfo { text = new string('x', 1100) } }, 1, Cell, Cell, 0, 0, 0, 1, 0, 0, Cell, 0, true, false);
+                Assert.False(Ink(bitmap).IsEmpty);
+            }
+        }
+
+        [Fact]
         public void RotatedTextIsTallerThanWide()
         {
             using (Bitmap bitmap = Paint("rotated", 90, 0, 0))

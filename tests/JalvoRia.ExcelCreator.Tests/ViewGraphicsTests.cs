@@ -36,6 +36,26 @@ namespace JalvoRia.ExcelCreator.Tests
         }
 
         [Fact]
+        public void CalcModeBoundsKeepALineDrawnFirstAndRightAlignedTextInItsRectangle()
+        {
+            using (Bitmap bitmap = new Bitmap(1, 1))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            using (Font font = new Font(FontFamily.GenericSansSerif, 12))
+            using (StringFormat right = new StringFormat { Alignment = StringAlignment.Far })
+            {
+                ViewGraphics lines = new ViewGraphics(g, GraphicsMode.Calc);
+                lines.DrawLine(Pens.Black, 10, 20, 100, 20);
+                lines.FillRectangle(Brushes.Blue, 50, 50, 10, 10);
+                Assert.Equal(RectangleF.FromLTRB(10, 20, 100, 60), lines.Bounds);
+
+                ViewGraphics text = new ViewGraphics(g, GraphicsMode.Calc);
+                text.DrawString("right", font, Brushes.Black, new RectangleF(100, 100, 200, 30), right);
+                Assert.Equal(300, text.Bounds.Right, 3);
+                Assert.InRange(text.Bounds.Left, 200, 295);
+            }
+        }
+
+        [Fact]
         public void ResizeEmfToBmpBinaryGivesPngOfTheAskedSize()
         {
             byte[] source;

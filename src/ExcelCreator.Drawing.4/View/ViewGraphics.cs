@@ -367,7 +367,10 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		{
 			if ((pt1.X == pt2.X) && (pt1.Y == pt2.Y))
 			{
-				this.FillRectangle(new SolidBrush(pen.Color), new Rectangle(pt1.X, pt1.Y, 1, 1));
+				using (SolidBrush brush = new SolidBrush(pen.Color))
+				{
+					this.FillRectangle(brush, new Rectangle(pt1.X, pt1.Y, 1, 1));
+				}
 				return;
 			}
 
@@ -397,7 +400,10 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		{
 			if ((pt1.X == pt2.X) && (pt1.Y == pt2.Y))
 			{
-				this.FillRectangle(new SolidBrush(pen.Color), new RectangleF(pt1.X, pt1.Y, 1, 1));
+				using (SolidBrush brush = new SolidBrush(pen.Color))
+				{
+					this.FillRectangle(brush, new RectangleF(pt1.X, pt1.Y, 1, 1));
+				}
 				return;
 			}
 
@@ -704,7 +710,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					break;
 				case GraphicsMode.Calc:
 					RectangleF rcdraw = this.GetTextArea(s, font, format);
-					rcdraw.X += rect.X;
+					// 右寄せ(幅が負)の場合は、矩形の右端から左へ
+					rcdraw.X += (rcdraw.Width < 0) ? rect.Right + rcdraw.Width : rect.X;
+					rcdraw.Width = Math.Abs(rcdraw.Width);
 					rcdraw.Y += rect.Y;
 
 					if (!rcdraw.IntersectsWith(rect))
@@ -1304,8 +1312,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			// クリッピング領域で描画エリアをトリミングする
 			rcdraw.Intersect(rcclip);
 
-			// 描画範囲に加える
-			if (this.rcBounds.IsEmpty)
+			// 描画範囲に加える（幅か高さが0の水平線・垂直線も範囲とする）
+			if (this.rcBounds == RectangleF.Empty)
 			{
 				this.rcBounds = rcdraw;
 			}
@@ -1462,6 +1470,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			// 描画エリアを戻す
 			this.viewGraphics.Transform = backTransform;
 			this.viewGraphics.Clip = backClip;
+			backTransform.Dispose();
+			backClip.Dispose();
 			// StringFormat解放
 			sFormat.Dispose();
 			sFormat = null;

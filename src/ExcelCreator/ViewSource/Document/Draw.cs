@@ -42,7 +42,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			foreach (Region region in r)
 			    region.Dispose();
 			r = null;
-			Size size = new Size((int)bounds.Width / 10, (int)bounds.X);
+			Size size = new Size((int)bounds.Width / 10, (int)bounds.Height);
 			int digitWidth = size.Width;
 			int digitHeight = size.Height;
 			int lineCount = 0;
@@ -273,7 +273,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				{
 					if (charAtPosition == '\n')
 					{
-						lineBreak.Add(1); // 改行フラグ
+						lineBreak[lineCount] = 1; // 改行フラグ
 						index++;
 						breakPos = index;
 					}
@@ -445,6 +445,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 								continue;
 
 							case '\u0002':
+								continue;
+
+							case '\u0004':
 								continue;
 
 							case '\u0003':
@@ -770,6 +773,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							case '\u0002':
 								continue;
 
+							case '\u0004':
+								continue;
+
 							case '\r':
 								continue;
 
@@ -906,6 +912,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							int drawY = posY + offsetY;
 							newClip.Intersect(oldClip);
 							graphics.SetClip(newClip, CombineMode.Replace);
+							newClip.Dispose();
 							int rotateX = 0;
 							int rotateY = 0;
 							Point origin = new Point(drawX, drawY);
@@ -915,6 +922,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 								Matrix rotate = new Matrix();
 								rotate.RotateAt(angle, origin, MatrixOrder.Prepend);
 								graphics.Transform = rotate;
+								rotate.Dispose();
 								// 角度変更
 								rotateX = (int)(
 											 (offset.X *
@@ -944,10 +952,11 @@ namespace JalvoRia.ExcelCreator.Xlsx
 								// 高位と低位をあわせて文字とする
 								str = line.Substring(charIndex++, 2);
 							}
+							SolidBrush brush = new SolidBrush(color);
 							if (angle != 0)
 							{
 								graphics.DrawString(str, drawFont,
-									 new SolidBrush(color),
+									 brush,
 									new RectangleF((drawX + rotateX), (drawY + rotateY),
 									               (clip.Height - (posY + offsetY)),
 									               (clip.Width - posX)));
@@ -960,7 +969,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
 									(clip.Height - (posY + offsetY)));
 								rect3.Width = rect3.X + size.Width;
 								rect3.Height = rect3.Y + size.Height;
-								graphics.DrawString(str, drawFont, new SolidBrush(color), rect3);
+								graphics.DrawString(str, drawFont, brush, rect3);
+							}
+							brush.Dispose();
+							if (drawFont != font)
+							{
+								drawFont.Dispose();
 							}
 
 							if (fontULine != 0)
@@ -986,7 +1000,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							{
 								graphics.Transform = matrix;
 							}
+							matrix.Dispose();
 							graphics.ResetClip(oldClip, CombineMode.Replace);
+							oldClip.Dispose();
 						}
 						sizeIndex++;
 						posY += size.Height;
