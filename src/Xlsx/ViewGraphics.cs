@@ -229,7 +229,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					this.viewGraphics.FillRectangle(brush, x, y, width, height);
 					break;
 				case GraphicsMode.Calc:
-					this.CalculateDrawArea(this.GetRectPoints((float)x, (float)y, (float)(x + width), (float)(y + height)));
+					this.CalculateDrawArea(this.GetRectPoints(x, y, x + width, y + height));
 					break;
 				case GraphicsMode.Pdf:
 					this.pdfGraphics.FillRectangle(brush, x, y, width, height);
@@ -382,7 +382,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					this.viewGraphics.DrawLine(pen, pt1, pt2);
 					break;
 				case GraphicsMode.Calc:
-					this.CalculateDrawArea(this.GetRectPoints((float)pt1.X, (float)pt1.Y, (float)pt2.X, (float)pt2.Y));
+					this.CalculateDrawArea(this.GetRectPoints(pt1.X, pt1.Y, pt2.X, pt2.Y));
 					break;
 				case GraphicsMode.Pdf:
 					this.pdfGraphics.DrawLine(pen, pt1, pt2);
@@ -427,50 +427,50 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		/// Graphics.DrawLine(Pen, Int32, Int32, Int32, Int32)
 		/// </summary>
 		/// <param name="pen">Pen</param>
-		/// <param name="x">X</param>
-		/// <param name="y">Y</param>
-		/// <param name="width">Width</param>
-		/// <param name="height">Height</param>
-		public void DrawLine(Pen pen, int x, int y, int width, int height)
+		/// <param name="x1">始点X</param>
+		/// <param name="y1">始点Y</param>
+		/// <param name="x2">終点X</param>
+		/// <param name="y2">終点Y</param>
+		public void DrawLine(Pen pen, int x1, int y1, int x2, int y2)
 		{
 			switch (this.graphicsMode)
 			{
 				default:
 					break;
 				case GraphicsMode.Graphics:
-					this.viewGraphics.DrawLine(pen, x, y, width, height);
+					this.viewGraphics.DrawLine(pen, x1, y1, x2, y2);
 					break;
 				case GraphicsMode.Calc:
-					this.CalculateDrawArea(this.GetRectPoints((float)x, (float)y, (float)width, (float)height));
+					this.CalculateDrawArea(this.GetRectPoints(x1, y1, x2, y2));
 					break;
 				case GraphicsMode.Pdf:
-					this.pdfGraphics.DrawLine(pen, x, y, width, height);
+					this.pdfGraphics.DrawLine(pen, x1, y1, x2, y2);
 					break;
 			}
 		}
 
 		/// <summary>
-		/// Graphics.DrawLine(Pen, Int32, Int32, Int32, Int32)
+		/// Graphics.DrawLine(Pen, Single, Single, Single, Single)
 		/// </summary>
 		/// <param name="pen">Pen</param>
-		/// <param name="x">X</param>
-		/// <param name="y">Y</param>
-		/// <param name="width">Width</param>
-		/// <param name="height">Height</param>
-		public void DrawLine(Pen pen, float x, float y, float width, float height)
+		/// <param name="x1">始点X</param>
+		/// <param name="y1">始点Y</param>
+		/// <param name="x2">終点X</param>
+		/// <param name="y2">終点Y</param>
+		public void DrawLine(Pen pen, float x1, float y1, float x2, float y2)
 		{
 			switch (this.graphicsMode)
 			{
 				default:
 					break;
 				case GraphicsMode.Graphics:
-					this.viewGraphics.DrawLine(pen, x, y, width, height);
+					this.viewGraphics.DrawLine(pen, x1, y1, x2, y2);
 					break;
 				case GraphicsMode.Calc:
-					this.CalculateDrawArea(this.GetRectPoints(x, y, width, height));
+					this.CalculateDrawArea(this.GetRectPoints(x1, y1, x2, y2));
 					break;
 				case GraphicsMode.Pdf:
-					this.pdfGraphics.DrawLine(pen, x, y, width, height);
+					this.pdfGraphics.DrawLine(pen, x1, y1, x2, y2);
 					break;
 			}
 		}
@@ -516,7 +516,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					this.viewGraphics.DrawRectangle(pen, x, y, width, height);
 					break;
 				case GraphicsMode.Calc:
-					this.CalculateDrawArea(this.GetRectPoints((float)x, (float)y, (float)(x + width), (float)(y + height)));
+					this.CalculateDrawArea(this.GetRectPoints(x, y, x + width, y + height));
 					break;
 				case GraphicsMode.Pdf:
 					this.pdfGraphics.DrawRectangle(pen, x, y, width, height);
@@ -830,8 +830,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					img.EmbedFormat = this.imageType;
 					if (img.TransparentImage)
 					{
-						JalvoRia.PDF.Objects.ImageObject value = img;
-						img = this.document.Resources.AddImageResource(bin, value);
+						img = this.document.Resources.AddImageResource(bin, img);
 					}
 					this.pdfGraphics.DrawImage(bin, rectangle);
 					break;
@@ -859,7 +858,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				case GraphicsMode.Calc:
 					bin = new JalvoRia.PDF.ImageBinary(imageData, iType);
 					Image image = bin.ReadImage();
-					this.CalculateDrawArea(this.GetRectPoints((float)point.X, (float)point.Y, (float)(point.X + image.Width), (float)(point.Y + image.Height)));
+					this.CalculateDrawArea(this.GetRectPoints(point.X, point.Y, point.X + image.Width, point.Y + image.Height));
 					image = null;
 					bin.CloseImage();
 					break;
@@ -869,8 +868,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					img.EmbedFormat = this.imageType;
 					if (img.TransparentImage)
 					{
-						JalvoRia.PDF.Objects.ImageObject value = img;
-						img = this.document.Resources.AddImageResource(bin, value);
+						img = this.document.Resources.AddImageResource(bin, img);
 					}
 					this.pdfGraphics.DrawImage(bin, point);
 					break;
@@ -918,7 +916,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			switch (this.graphicsMode)
 			{
 				case GraphicsMode.Graphics:
-					return (float)0;
+					return 0;
 				case GraphicsMode.Pdf:
 					return this.pdfGraphics.GetTextSize(text, font);
 				default:
@@ -1275,7 +1273,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			PointF[] pointF = new PointF[points.Length];
 			for (int i = 0; i < points.Length; i++)
 			{
-				pointF[i] = new PointF((float)points[i].X, (float)points[i].Y);
+				pointF[i] = new PointF(points[i].X, points[i].Y);
 			}
 
 			this.CalculateDrawArea(pointF);
@@ -1331,7 +1329,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		/// <returns>4点配列</returns>
 		private PointF[] GetRectPoints(Rectangle rect)
 		{
-			return this.GetRectPoints((float)rect.X, (float)rect.Y, (float)rect.Right, (float)rect.Bottom);
+			return this.GetRectPoints(rect.X, rect.Y, rect.Right, rect.Bottom);
 		}
 
 		/// <summary>
@@ -1392,8 +1390,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		/// <returns>シート(ページ)座標</returns>
 		private PointF ConvertPagePoint(float wx, float wy, float[] affine)
 		{
-			return new PointF(wx * affine[0] + wy * affine[2] + (float)1 * affine[4],
-				wx * affine[1] + wy * affine[3] + (float)1 * affine[5]);
+			return new PointF(wx * affine[0] + wy * affine[2] + affine[4],
+				wx * affine[1] + wy * affine[3] + affine[5]);
 		}
 
 		/// <summary>
@@ -1403,32 +1401,32 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		/// <returns>サイズを含む矩形(Rectangle)</returns>
 		private RectangleF GetDrawArea(PointF[] pagePoints)
 		{
-			float maxV = float.MaxValue;
-			float minV = float.MaxValue;
-			float maxW = float.MinValue;
-			float minW = float.MinValue;
+			float minX = float.MaxValue;
+			float minY = float.MaxValue;
+			float maxX = float.MinValue;
+			float maxY = float.MinValue;
 
 			foreach (PointF pt in pagePoints)
 			{
-				if (maxV > pt.X)
+				if (minX > pt.X)
 				{
-					maxV = pt.X;
+					minX = pt.X;
 				}
-				if (minV > pt.Y)
+				if (minY > pt.Y)
 				{
-					minV = pt.Y;
+					minY = pt.Y;
 				}
-				if (maxW < pt.X)
+				if (maxX < pt.X)
 				{
-					maxW = pt.X;
+					maxX = pt.X;
 				}
-				if (minW < pt.Y)
+				if (maxY < pt.Y)
 				{
-					minW = pt.Y;
+					maxY = pt.Y;
 				}
 			}
 
-			return new RectangleF(maxV, minV, maxW - maxV, minW - minV);
+			return new RectangleF(minX, minY, maxX - minX, maxY - minY);
 		}
 
 
