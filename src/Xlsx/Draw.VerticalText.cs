@@ -28,8 +28,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			if ((fontStyle & 0x04) != 0)
 				style |= FontStyle.Strikeout;
 
-			Int32 sz68 = (int)(dpiX * pageZoom / 100 * fontPoint / 72);
-			Font font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+			Int32 fontSize = (int)(dpiX * pageZoom / 100 * fontPoint / 72);
+			Font font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 
 			CharacterRange[] cr = new CharacterRange[1];
 			cr[0] = new CharacterRange(0, 10);
@@ -111,8 +111,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 			if ((fontStyle & 0x04) != 0)
 				style |= FontStyle.Strikeout;
 			font.Dispose();
-			sz68 = (int)(dpiX * zoom / 100 * point / 72);
-			font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+			fontSize = (int)(dpiX * zoom / 100 * point / 72);
+			font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 
 			textIndex = 0;
 			for (index = 0; index < text.Length; index++)
@@ -174,8 +174,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 						if ((fontStyle & 0x04) != 0)
 							style |= FontStyle.Strikeout;
 						font.Dispose();
-						sz68 = (int)(dpiX * zoom / 100 * point / 72);
-						font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+						fontSize = (int)(dpiX * zoom / 100 * point / 72);
+						font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 						continue;
 				}
 
@@ -213,15 +213,15 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					if ((fontStyle & 0x04) != 0)
 						style |= FontStyle.Strikeout;
 					font.Dispose();
-					sz68 = (int)(dpiX * zoom / 100 * point / 72);
-					font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+					fontSize = (int)(dpiX * zoom / 100 * point / 72);
+					font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 					cr[0] = new CharacterRange(0, 10);
 					strFormat.SetMeasurableCharacterRanges(cr);
 					r = graphics.Graphics.MeasureCharacterRanges("0123456789", font, rect,
 						strFormat);
 					bounds = r[0].GetBounds(graphics.Graphics);
-					foreach (Region region4 in r)
-						region4.Dispose();
+					foreach (Region region in r)
+						region.Dispose();
 					r = null;
 					digitWidth = (int)bounds.Width / 10;
 					digitHeight = (int)bounds.Height;
@@ -250,8 +250,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					r = graphics.Graphics.MeasureCharacterRanges(charText, font, rect,
 						strFormat);
 					bounds = r[0].GetBounds(graphics.Graphics);
-					foreach (Region region2 in r)
-						region2.Dispose();
+					foreach (Region region in r)
+						region.Dispose();
 					r = null;
 					size.Width = (((int)bounds.Width == 0) ? digitWidth : ((int)bounds.Width));
 					size.Height = (((int)bounds.Height == 0) ? digitHeight : ((int)bounds.Height));
@@ -347,9 +347,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					{
 						lineWidth[lineCount] = size.Width;
 					}
-					List<Size> sizes = charSizes[lineCount];
-					sizes.Add(size);
-					charSizes[lineCount] = sizes;
+					charSizes[lineCount].Add(size);
 					charIndex++;
 					if (charAtPosition == '\n')
 					{
@@ -525,8 +523,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							if ((fontStyle & 0x04) != 0)
 								style |= FontStyle.Strikeout;
 							font.Dispose();
-							sz68 = (int)(dpiX * zoom / 100 * point / 72);
-							font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+							fontSize = (int)(dpiX * zoom / 100 * point / 72);
+							font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 
 							cr[0] = new CharacterRange(0, 1);
 							strFormat.SetMeasurableCharacterRanges(cr);
@@ -534,8 +532,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 										rect,
 										strFormat);
 							bounds = r[0].GetBounds(graphics.Graphics);
-							foreach (Region region3 in r)
-								region3.Dispose();
+							foreach (Region region in r)
+								region.Dispose();
 							r = null;
 							minWidth = (int)bounds.Width;
 							offsetX = (int)(bounds.X / 2);
@@ -636,7 +634,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				{
 					fontChg = true;
 
-					scale = (maxHeight * 0x3e8) / maxLineHeight;
+					scale = (maxHeight * 1000) / maxLineHeight;
 				}
 			}
 			//----------------
@@ -650,7 +648,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 				//---------------------------------
 				if (index > 0)
 				{
-					posY += (lineHeight[index - 1] * scale) / 0x3e8 +
+					posY += (lineHeight[index - 1] * scale) / 1000 +
 					        Tools.Round9(5*dpiY*zoom/100, 300);
 				}
 				if (line.Length != 0)
@@ -658,7 +656,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					//------------------------
 					// 縦方向/X位置を求める
 					//------------------------
-					int lineHeightScaled = (lineHeight[index]*scale)/0x3e8;
+					int lineHeightScaled = (lineHeight[index]*scale)/1000;
 					posX = rc.X - offsetX;
 					//------------------------------
 					// 横方向の表示位置を求める
@@ -866,8 +864,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							if ((fontStyle & 0x04) != 0)
 								style |= FontStyle.Strikeout;
 							font.Dispose();
-							sz68 = (int)(dpiY * zoom / 100 * point / 72 * scale / 1000.0);
-							font = GetFontObject(fontName, (sz68 > 0 ? sz68 : 1), style, GraphicsUnit.Pixel, (half ? (byte)(128) : (byte)(0)));
+							fontSize = (int)(dpiY * zoom / 100 * point / 72 * scale / 1000.0);
+							font = GetFontObject(fontName, (fontSize > 0 ? fontSize : 1), style, GraphicsUnit.Pixel, (half ? (byte)128 : (byte)0));
 
 						}
 						//----------------------
@@ -879,8 +877,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
 						List<Size> cellSizes = charSizes[index];
 						Size cellSize = cellSizes[sizeIndex];
-						size.Width = (cellSize.Width*scale)/0x3e8;
-						size.Height = (cellSize.Height*scale)/0x3e8;
+						size.Width = (cellSize.Width*scale)/1000;
+						size.Height = (cellSize.Height*scale)/1000;
 
 						if (!skip)
 						{
@@ -893,7 +891,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							//----------------
 							// 中心位置で表示
 							//----------------
-							centerX = (lineWidth[index] - cellSize.Width) / 2 * scale / 0x3e8;
+							centerX = (lineWidth[index] - cellSize.Width) / 2 * scale / 1000;
 							centerX = centerX + GetOffset(charAtPosition.ToString(), size).Width;
 
 							offsetY = GetOffset(charAtPosition.ToString(), size).Height;
@@ -941,8 +939,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							if (graphics.GraphicsMode == GraphicsMode.Pdf)
 							{
 								// ポイント設定
-								sz68 = (int) (font.Size*72/dpiY);
-								drawFont = GetFontObject(font.Name,(sz68 > 0 ? sz68 : 1),font.Style);
+								fontSize = (int) (font.Size*72/dpiY);
+								drawFont = GetFontObject(font.Name,(fontSize > 0 ? fontSize : 1),font.Style);
 							}
 
 							// フォントの文字列のセル分だけ切出
@@ -963,13 +961,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
 							}
 							else
 							{
-								RectangleF rect3;
-								rect3 = new RectangleF((drawX + rotateX), (drawY + rotateY),
+								RectangleF drawRect = new RectangleF((drawX + rotateX), (drawY + rotateY),
 									(clip.Width - (posX + centerX)),
 									(clip.Height - (posY + offsetY)));
-								rect3.Width = rect3.X + size.Width;
-								rect3.Height = rect3.Y + size.Height;
-								graphics.DrawString(str, drawFont, brush, rect3);
+								drawRect.Width = drawRect.X + size.Width;
+								drawRect.Height = drawRect.Y + size.Height;
+								graphics.DrawString(str, drawFont, brush, drawRect);
 							}
 							brush.Dispose();
 							if (drawFont != font)
@@ -982,17 +979,17 @@ namespace JalvoRia.ExcelCreator.Xlsx
 								// 下線
 								if (pt[0].X == int.MaxValue)
 								{
-									pt[0] = new Point(posX + (lineWidth[index]*scale)/0x3e8, posY);
+									pt[0] = new Point(posX + (lineWidth[index]*scale)/1000, posY);
 								}
 								pt[1] = new Point(pt[0].X, posY + size.Height);
 								if (fontULine == 2)
 								{
-								    PolylineEx(pt, 2, penWidth * 2, 0x00000021, color,
+								    PolylineEx(pt, 2, penWidth * 2, 0x21, color,
 								               System.Drawing.Color.White, null);
 								}
 								else
 								{
-								    PolylineEx(pt, 2, penWidth, 0x00000001, color, System.Drawing.Color.White, null);
+								    PolylineEx(pt, 2, penWidth, 1, color, System.Drawing.Color.White, null);
 								}
 								pt[0] = pt[1];
 							}
