@@ -49,15 +49,15 @@ namespace JalvoRia.ExcelCreator.Xlsx
             int oldfStyle = (textInfo[0].fontStyle != 0) ? textInfo[0].fontStyle : fontStyle;
             int oldfULine = (textInfo[0].fontULine != 0) ? textInfo[0].fontULine : fontULine;
 
-            int olsfStyle = (textInfo[0].fontStyle != 0) ? textInfo[0].fontStyle & 4 : fontStyle & 4;
+            int strikeLine = (textInfo[0].fontStyle != 0) ? textInfo[0].fontStyle & 4 : fontStyle & 4;
             if (graphics.GraphicsMode == GraphicsMode.Pdf)
             {
-                olsfStyle = 0;
+                strikeLine = 0;
             }
 
             double dfSize;
             char c = textInfo[0].text[0];
-            bool SJIS_Mode = ((c >= 256) || (c == '\\')) ? true : false;
+            bool SJIS_Mode = (c >= 256) || (c == '\\');
             bool isInsert = false;
 
             if ((alcO97 > 0) && (alcO97 <= 90)) angle = -alcO97;
@@ -66,7 +66,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
             System.Drawing.FontStyle newStyle = System.Drawing.FontStyle.Regular;
             if ((oldfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
             if ((oldfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
-            if ((oldfStyle & 4) != 0 && olsfStyle == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
+            if ((oldfStyle & 4) != 0 && strikeLine == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
             int size = (int)(dpiX * pageZoom / 100 * oldfPoint / 72);
             Font oldFont = GetFontObject(oldfName, (size > 0) ? size : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
 
@@ -80,9 +80,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
             foreach (Region r in regions)
                 r.Dispose();
             regions = null;
-            Size m = new Size((int)mbounds.Width / 10, (int)mbounds.X);
-            int mx = m.Width;
-            int my = m.Height;
+            Size charSize = new Size((int)mbounds.Width / 10, (int)mbounds.X);
+            int digitWidth = charSize.Width;
+            int digitHeight = charSize.Height;
             int lineCount = 0;
             int lineMax = count + 1;        // 行数の上限（全文字数 + 1）
             for (i = 0; i < count; i++)
@@ -98,7 +98,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
             int[] jusCount = new int[lineMax];
             int[] nULine = new int[lineMax];
             int[] nScript = new int[lineMax];
-            Size[][] psize = new Size[lineMax][];
+            Size[][] charSizes = new Size[lineMax][];
             Color color = Color.Black;
             string strDraw = "";
 
@@ -106,19 +106,19 @@ namespace JalvoRia.ExcelCreator.Xlsx
             int sizeCount = 0;
             int drawCount = 0;
             int maxWidth = 0;
-            int slashN = 0;
-            int l = 0;
-            int i1 = 0;
+            int docCount = 0;
+            int breakPos = 0;
+            int textEnd = 0;
             int wordWidth = 0;
             bool isLineTop = true;
             bool zenFind = false;
             bool zen;
-            bool addWray;
+            bool addWrap;
             int wordlen = 1;
             int prevKind = 0;
-            int clipWO = Tools.Round9((double)(zoom * 100), (double)Tools.Round9(dblPageZoom * 100, 96));     // 倍率計算
+            int clipWO = Tools.Round9(zoom * 100, Tools.Round9(dblPageZoom * 100, 96));     // 倍率計算
             if (sIdnt != 0) maxWidth = (int)(oldfPoint * dpiX * clipWO / 100 / 72 * sIdnt);
-            int ret = 0;
+            int currentWidth = 0;
             int untilN = org.Width - org.X;     // 行の終わりはどこか
             untilN = untilN * clipWO / 100 - maxWidth;
 
@@ -153,18 +153,18 @@ namespace JalvoRia.ExcelCreator.Xlsx
             newStyle = System.Drawing.FontStyle.Regular;
             if ((oldfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
             if ((oldfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
-            if ((oldfStyle & 4) != 0 && olsfStyle == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
+            if ((oldfStyle & 4) != 0 && strikeLine == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
             oldFont.Dispose();
             size = (int)(dpiX * zoom / 100 * dfSize / 72);
             oldFont = GetFontObject(oldfName, (size > 0) ? size : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
 
             // 幅と高さを求める
-            int cnst;
-            for (cnst = 0; cnst < count; cnst++)
+            int runIndex;
+            for (runIndex = 0; runIndex < count; runIndex++)
             {
-                string tfName = (!string.IsNullOrEmpty(textInfo[cnst].fontName)) ? textInfo[cnst].fontName : fontName;
-                double tfPoint = (textInfo[cnst].fontPoint != 0) ? textInfo[cnst].fontPoint : fontPoint;
-                int tfStyle = (textInfo[cnst].fontStyle != 0) ? textInfo[cnst].fontStyle : fontStyle;
+                string tfName = (!string.IsNullOrEmpty(textInfo[runIndex].fontName)) ? textInfo[runIndex].fontName : fontName;
+                double tfPoint = (textInfo[runIndex].fontPoint != 0) ? textInfo[runIndex].fontPoint : fontPoint;
+                int tfStyle = (textInfo[runIndex].fontStyle != 0) ? textInfo[runIndex].fontStyle : fontStyle;
                 newStyle = System.Drawing.FontStyle.Regular;
                 if ((tfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
                 if ((tfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
@@ -175,18 +175,18 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 }
                 int newSize = (int)(dpiX * zoom / 100 * tfPoint / 72);
                 Font newFont = GetFontObject(tfName, (newSize > 0) ? newSize : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
-                characterRanges[0] = new CharacterRange(0, textInfo[cnst].text.Length);
+                characterRanges[0] = new CharacterRange(0, textInfo[runIndex].text.Length);
                 sf.SetMeasurableCharacterRanges(characterRanges);
-                regions = graphics.Graphics.MeasureCharacterRanges(textInfo[cnst].text, newFont, rect, sf);
-                RectangleF l1 = regions[0].GetBounds(graphics.Graphics);
-                foreach (Region l2 in regions)
-                    l2.Dispose();
+                regions = graphics.Graphics.MeasureCharacterRanges(textInfo[runIndex].text, newFont, rect, sf);
+                RectangleF runBounds = regions[0].GetBounds(graphics.Graphics);
+                foreach (Region r in regions)
+                    r.Dispose();
                 regions = null;
-                nWidth[cnst] = (int)l1.Width;
-                nLWidth[cnst] = (int)l1.X;
+                nWidth[runIndex] = (int)runBounds.Width;
+                nLWidth[runIndex] = (int)runBounds.X;
                 if (graphics.GraphicsMode == GraphicsMode.Pdf)
                 {
-                    nWidth[cnst] = (int)graphics.GetTextSize(textInfo[cnst].text, newFont);
+                    nWidth[runIndex] = (int)graphics.GetTextSize(textInfo[runIndex].text, newFont);
                 }
                 newFont.Dispose();
             }
@@ -198,9 +198,9 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             for (; i < strDraw.Length; i++)
             {
-                if (psize[lineCount] == null)
+                if (charSizes[lineCount] == null)
                 {
-                    psize[lineCount] = new Size[((isComp == false) ? strDraw.Length : Math.Max(strDraw.Length, 1024))];
+                    charSizes[lineCount] = new Size[((isComp == false) ? strDraw.Length : Math.Max(strDraw.Length, 1024))];
                 }
 
                 c = strDraw[i];
@@ -223,18 +223,15 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         {
                             if (strDraw.Length > i + 2)
                             {
-                                string before, after;
-                                char nextmode;
-
-                                before = strDraw.Substring(0, i);
-                                after = strDraw.Substring(i + 2);
-                                nextmode = strDraw[i + 1];
-                                if (nextmode >= '0' && nextmode <= '9')
-                                    m.Width = mx;
+                                string before = strDraw.Substring(0, i);
+                                string after = strDraw.Substring(i + 2);
+                                char fillChar = strDraw[i + 1];
+                                if (fillChar >= '0' && fillChar <= '9')
+                                    charSize.Width = digitWidth;
                                 else
                                 {
-                                    string nextStr = nextmode.ToString();
-                                    if (Char.IsSurrogate(nextmode))
+                                    string nextStr = fillChar.ToString();
+                                    if (Char.IsSurrogate(fillChar))
                                     {
                                         if (Char.IsSurrogate(c))
                                         {
@@ -252,17 +249,17 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     foreach (Region r in regions)
                                         r.Dispose();
                                     regions = null;
-                                    m.Width = (int)mbounds.Width;
-                                    m.Height = (int)mbounds.Height;
+                                    charSize.Width = (int)mbounds.Width;
+                                    charSize.Height = (int)mbounds.Height;
                                 }
 
-                                int ts = (untilN - totalWidth) / ((m.Width != 0) ? m.Width : 1);
-                                if (ts <= 0) break;
-                                char[] okiwame = new char[ts + 1];
-                                for (int k = 0; k < ts; k++)
-                                    okiwame[k] = nextmode;
-                                okiwame[ts] = '\x00';
-                                string newString = before + new string(okiwame, 0, ts + 1);
+                                int fillCount = (untilN - totalWidth) / ((charSize.Width != 0) ? charSize.Width : 1);
+                                if (fillCount <= 0) break;
+                                char[] fillChars = new char[fillCount + 1];
+                                for (int k = 0; k < fillCount; k++)
+                                    fillChars[k] = fillChar;
+                                fillChars[fillCount] = '\x00';
+                                string newString = before + new string(fillChars, 0, fillCount + 1);
                                 textInfo[0].text = newString;
                                 alcH = 1;
                                 //再帰呼び出し
@@ -331,7 +328,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                             newStyle = System.Drawing.FontStyle.Regular;
                             if ((oldfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
                             if ((oldfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
-                            if ((oldfStyle & 4) != 0 && olsfStyle == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
+                            if ((oldfStyle & 4) != 0 && strikeLine == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
                             oldFont.Dispose();
                             size = (int)(dpiX * zoom / 100 * dfSize / 72);
                             oldFont = GetFontObject(oldfName, (size > 0) ? size : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
@@ -372,7 +369,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 newStyle = System.Drawing.FontStyle.Regular;
                                 if ((oldfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
                                 if ((oldfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
-                                if ((oldfStyle & 4) != 0 && olsfStyle == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
+                                if ((oldfStyle & 4) != 0 && strikeLine == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
                                 oldFont.Dispose();
                                 size = (int)(dpiX * zoom / 100 * dfSize / 72);
                                 oldFont = GetFontObject(oldfName, (size > 0) ? size : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
@@ -384,17 +381,17 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 foreach (Region r in regions)
                                     r.Dispose();
                                 regions = null;
-                                mx = (int)mbounds.Width / 10;
-                                my = (int)mbounds.Height;
+                                digitWidth = (int)mbounds.Width / 10;
+                                digitHeight = (int)mbounds.Height;
                             }
 
-                            zen = (c >= 256) ? true : false;
+                            zen = (c >= 256);
 
                             wordlen = 1;
                             if (c >= '0' && c <= '9')
                             {
-                                m.Width = mx;
-                                m.Height = my;
+                                charSize.Width = digitWidth;
+                                charSize.Height = digitHeight;
                             }
                             else
                             {
@@ -411,13 +408,13 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 foreach (Region r in regions)
                                     r.Dispose();
                                 regions = null;
-                                m.Width = ((int)mbounds.Width != 0) ? (int)mbounds.Width : mx;
-                                m.Height = ((int)mbounds.Height != 0) ? (int)mbounds.Height : my;
+                                charSize.Width = ((int)mbounds.Width != 0) ? (int)mbounds.Width : digitWidth;
+                                charSize.Height = ((int)mbounds.Height != 0) ? (int)mbounds.Height : digitHeight;
                             }
 
-                            totalWidth += m.Width;
-                            m.Height = m.Height * dpiY / dpiX;
-                            addWray = false;
+                            totalWidth += charSize.Width;
+                            charSize.Height = charSize.Height * dpiY / dpiX;
+                            addWrap = false;
                             bool wrapCheck = true;
                             switch (alcH)
                             {
@@ -435,7 +432,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     }
                             }
 
-                            if (wrapCheck && ((ret + m.Width > untilN) || ((c == '\n') && (lineCount == 0))))
+                            if (wrapCheck && ((currentWidth + charSize.Width > untilN) || ((c == '\n') && (lineCount == 0))))
                             {
                                 int fromi = (lineCount == 0) ? 0 : nTop[lineCount];
                                 string lineStr = strDraw.Substring(fromi, i + 1 - fromi);
@@ -443,13 +440,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 {
                                     lineStr = strDraw.Substring(fromi, i + 2 - fromi);
                                 }
-                                string tt = lineStr;
-                                tt = tt.TrimEnd('\n');
-                                if (tt.Length > 0)
+                                string lineText = lineStr.TrimEnd('\n');
+                                if (lineText.Length > 0)
                                 {
-                                    characterRanges[0] = new CharacterRange(0, tt.Length);
+                                    characterRanges[0] = new CharacterRange(0, lineText.Length);
                                     sf.SetMeasurableCharacterRanges(characterRanges);
-                                    regions = graphics.Graphics.MeasureCharacterRanges(tt, oldFont, rect, sf);
+                                    regions = graphics.Graphics.MeasureCharacterRanges(lineText, oldFont, rect, sf);
                                     mbounds = regions[0].GetBounds(graphics.Graphics);
                                     foreach (Region r in regions)
                                         r.Dispose();
@@ -458,22 +454,22 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     {
                                         if (zen == true || c == ' ')
                                         {
-                                            l = i;
+                                            breakPos = i;
                                             nWordWidth[lineCount] += wordWidth;
                                             wordWidth = 0;
                                         }
                                         if (mbounds.Width >= untilN && c != '\n')
                                         {
-                                            tt = strDraw.Substring(fromi, l - fromi);
-                                            if (tt.Length > 0)
+                                            lineText = strDraw.Substring(fromi, breakPos - fromi);
+                                            if (lineText.Length > 0)
                                             {
-                                                if (Char.IsSurrogate(strDraw[l - 1]))
+                                                if (Char.IsSurrogate(strDraw[breakPos - 1]))
                                                 {
-                                                    tt = strDraw.Substring(fromi, l - fromi + 1);
+                                                    lineText = strDraw.Substring(fromi, breakPos - fromi + 1);
                                                 }
-                                                characterRanges[0] = new CharacterRange(0, tt.Length);
+                                                characterRanges[0] = new CharacterRange(0, lineText.Length);
                                                 sf.SetMeasurableCharacterRanges(characterRanges);
-                                                regions = graphics.Graphics.MeasureCharacterRanges(tt, oldFont, rect, sf);
+                                                regions = graphics.Graphics.MeasureCharacterRanges(lineText, oldFont, rect, sf);
                                                 mbounds = regions[0].GetBounds(graphics.Graphics);
                                                 foreach (Region r in regions)
                                                     r.Dispose();
@@ -482,26 +478,26 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         }
                                         nWidth[lineCount] = (int)mbounds.Width;
                                         nLWidth[lineCount] = (int)mbounds.X;
-                                        addWray = true;
+                                        addWrap = true;
                                     }
                                 }
                             }
                             if (c == '\n')
                             {
-                                addWray = true;
+                                addWrap = true;
                             }
                             //----------------------------
-                            if (isLineTop == false && addWray == true && c != ' ' && c != 0x3000)
+                            if (isLineTop == false && addWrap == true && c != ' ' && c != 0x3000)
                             {
                                 if (c == '\n')
                                 {
                                     nULine[lineCount] = 1;
                                     i++;
-                                    i1 = l = i;
+                                    textEnd = breakPos = i;
                                     nWordWidth[lineCount] += wordWidth;
                                     wordWidth = 0;
                                 }
-                                else if (strDraw[l] == 0x0C && tx > 0)
+                                else if (strDraw[breakPos] == 0x0C && tx > 0)
                                 {
                                     tx--;
                                 }
@@ -509,32 +505,30 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 {
                                     if (zenFind)
                                     {
-                                        i1 = l = i;
+                                        textEnd = breakPos = i;
                                         nWordWidth[lineCount] += wordWidth;
                                         wordWidth = 0;
                                     }
                                 }
-                                nCount[lineCount] = l - nTop[lineCount];
+                                nCount[lineCount] = breakPos - nTop[lineCount];
                                 for (int k = nCount[lineCount]; k < sizeCount; k++)
                                 {
-                                    psize[lineCount][k] = new Size();
+                                    charSizes[lineCount][k] = new Size();
                                 }
-                                i = l;
+                                i = breakPos;
                                 lineCount++;
                                 //  改行が入った時の横幅を計算
-                                if (strDraw.Length - l > 0)
+                                if (strDraw.Length - breakPos > 0)
                                 {
-                                    string now;
-                                    now = strDraw.Substring(l, strDraw.Length - l);
-                                    int wrap;
-                                    wrap = now.IndexOf('\n');
+                                    string nextLine = strDraw.Substring(breakPos, strDraw.Length - breakPos);
+                                    int wrap = nextLine.IndexOf('\n');
                                     if (wrap > 0)
                                     {
-                                        now = now.Substring(0, wrap);
+                                        nextLine = nextLine.Substring(0, wrap);
                                     }
-                                    characterRanges[0] = new CharacterRange(0, now.Length);
+                                    characterRanges[0] = new CharacterRange(0, nextLine.Length);
                                     sf.SetMeasurableCharacterRanges(characterRanges);
-                                    regions = graphics.Graphics.MeasureCharacterRanges(now, oldFont, rect, sf);
+                                    regions = graphics.Graphics.MeasureCharacterRanges(nextLine, oldFont, rect, sf);
                                     mbounds = regions[0].GetBounds(graphics.Graphics);
                                     foreach (Region r in regions)
                                         r.Dispose();
@@ -546,7 +540,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 nCount[lineCount] = 0;
                                 nULine[lineCount] = 0;
                                 nHeight[lineCount] = 0;
-                                ret = 0;
+                                currentWidth = 0;
                                 i--;
                                 isLineTop = true;
                                 zenFind = false;
@@ -561,26 +555,26 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     case '\x3000':
                                         break;
                                     default:
-                                        i1 = i + wordlen;
+                                        textEnd = i + wordlen;
                                         break;
                                 }
-                                wordWidth += m.Width;
+                                wordWidth += charSize.Width;
                                 if (zen == false)
                                 {
                                     if (c == ' ')
                                     {
-                                        if (slashN != 0)
+                                        if (docCount != 0)
                                             zenFind = true;
-                                        l = i + wordlen;
+                                        breakPos = i + wordlen;
                                         nWordWidth[lineCount] += wordWidth;
                                         wordWidth = 0;
                                     }
                                     else
-                                        slashN++;
+                                        docCount++;
 
                                     if (zenFind == false)
                                     {
-                                        l = i + wordlen;
+                                        breakPos = i + wordlen;
                                         nWordWidth[lineCount] += wordWidth;
                                         wordWidth = 0;
                                     }
@@ -588,30 +582,30 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 else
                                 {//全角
                                     zenFind = true;
-                                    l = i + wordlen;
+                                    breakPos = i + wordlen;
                                     nWordWidth[lineCount] += wordWidth;
                                     wordWidth = 0;
                                 }
 
-                                int height = m.Height;
+                                int height = charSize.Height;
                                 if ((oldfStyle & (8 | 16)) != 0)
                                     height = height * 3 / 2;
                                 if (nHeight[lineCount] < height)
                                 {
                                     nHeight[lineCount] = height;
-                                    int wki = (org.Height - org.Y) * clipWO / 100;
+                                    int cellHeight = (org.Height - org.Y) * clipWO / 100;
                                     if (alcO97 > 0 && alcO97 <= 90)
-                                        untilN = (int)((wki - m.Height * Math.Cos(alcO97 * 2 * dblPai / 360)) /
+                                        untilN = (int)((cellHeight - charSize.Height * Math.Cos(alcO97 * 2 * dblPai / 360)) /
                                                             Math.Sin(alcO97 * 2 * dblPai / 360));
                                     else if (alcO97 != 0)
-                                        untilN = (int)((wki - m.Height * Math.Cos((alcO97 - 90) *
+                                        untilN = (int)((cellHeight - charSize.Height * Math.Cos((alcO97 - 90) *
                                                             2 * dblPai / 360)) /
                                                             Math.Sin((alcO97 - 90) * 2 * dblPai / 360));
                                 }
-                                psize[lineCount][sizeCount] = m;
+                                charSizes[lineCount][sizeCount] = charSize;
                                 sizeCount++;
                                 if (c == '\n') i--;
-                                ret += m.Width;
+                                currentWidth += charSize.Width;
                                 i += wordlen - 1;
                                 isLineTop = false;
                                 if ((i + 1 >= strDraw.Length) && wordWidth > 0)
@@ -627,7 +621,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
             //--------------
             if (alcK != 0)
-                nCount[lineCount] = Math.Min(strDraw.Length, (i1 - nTop[lineCount]));
+                nCount[lineCount] = Math.Min(strDraw.Length, (textEnd - nTop[lineCount]));
             else
                 nCount[lineCount] = Math.Min(strDraw.Length, (i - nTop[lineCount]));
 
@@ -693,11 +687,11 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     if ((oldfStyle & 8) != 0) bSuper = true;
                     if ((oldfStyle & 16) != 0) bSub = true;
 
-                    int charWidth = psize[j][drawCount].Width;
+                    int charWidth = charSizes[j][drawCount].Width;
                     if (!(untilN < nCharWidth[j] + charWidth && alcK != 0 && (c == ' ' || c == '\x3000')))
                         nCharWidth[j] += charWidth;
 
-                    int charHeight = psize[j][drawCount].Height;
+                    int charHeight = charSizes[j][drawCount].Height;
                     if ((oldfStyle & (8 | 16)) != 0)
                         charHeight = charHeight * 3 / 2;
                     if (nHeight[j] < charHeight)
@@ -733,10 +727,10 @@ namespace JalvoRia.ExcelCreator.Xlsx
             for (j = 0; j < lineCount; j++)
                 totalHeight += nHeight[j];
             if (lineCount > 1)
-                totalHeight += Tools.Round9((double)(6 * dpiY * zoom / 100), 300) * (lineCount - 1);
+                totalHeight += Tools.Round9(6 * dpiY * zoom / 100, 300) * (lineCount - 1);
 
             // 縮小して全体を表示
-            int psizeKey = 1000;
+            int scale = 1000;
             if (alcK == 0 && fSFit != 0)
             {
                 int maxLine = 0;
@@ -753,7 +747,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 if (untilN < maxLine)
                 {
                     isInsert = true;
-                    psizeKey = untilN * 1000 / maxLine;
+                    scale = untilN * 1000 / maxLine;
                 }
             }
             if (lineCount > 1 && alcV == 1 && totalHeight > rc.Height - rc.Y)
@@ -767,14 +761,14 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 switch (alcV)
                 {
                     case 1:
-                        rc.Y = (rc.Height - rc.Y - totalHeight * psizeKey / 1000) / 2 + rc.Y;
+                        rc.Y = (rc.Height - rc.Y - totalHeight * scale / 1000) / 2 + rc.Y;
                         break;
                     case 2:
-                        rc.Y = rc.Height - totalHeight * psizeKey / 1000;
+                        rc.Y = rc.Height - totalHeight * scale / 1000;
                         break;
                     case 4:
                         if (lineCount == 1)
-                            rc.Y = (rc.Height - rc.Y - totalHeight * psizeKey / 1000) / 2 + rc.Y;
+                            rc.Y = (rc.Height - rc.Y - totalHeight * scale / 1000) / 2 + rc.Y;
                         break;
                 }
                 curY = rc.Y;
@@ -810,24 +804,24 @@ namespace JalvoRia.ExcelCreator.Xlsx
                 isInsert = true;
                 if (j > 0)
                 {
-                    curY += nHeight[j - 1] * psizeKey / 1000 + Tools.Round9((double)(5 * dpiY * zoom / 100), 300);
+                    curY += nHeight[j - 1] * scale / 1000 + Tools.Round9(5 * dpiY * zoom / 100, 300);
                 }
                 if (tstr.Length == 0) continue;
 
-                int margin = nLWidth[0] * psizeKey / 1000 * 2;
+                int margin = nLWidth[0] * scale / 1000 * 2;
                 int lineWidth = 0;
                 if (fGridFix)
-                    lineWidth = nWidth[j] * psizeKey / 1000;
+                    lineWidth = nWidth[j] * scale / 1000;
                 else if (count > 1)
-                    lineWidth = nCharWidth[j] * psizeKey / 1000;
+                    lineWidth = nCharWidth[j] * scale / 1000;
                 else
-                    lineWidth = Math.Min(nCharWidth[j], nWidth[j]) * psizeKey / 1000;
+                    lineWidth = Math.Min(nCharWidth[j], nWidth[j]) * scale / 1000;
 
                 int sumWidth = 0;
-                if (psizeKey != 1000)
+                if (scale != 1000)
                 {
                     for (int k = 0; k < nCount[j]; k++)
-                        sumWidth += psize[j][k].Width * psizeKey / 1000;
+                        sumWidth += charSizes[j][k].Width * scale / 1000;
                 }
                 else
                 {
@@ -842,7 +836,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                         if (alcV == 3 || alcV == 4)
                         {
                             if (rc.Height - rc.Y >= totalHeight)
-                                curY += (rc.Height - rc.Y - totalHeight * psizeKey / 1000) / (lineCount - 1);
+                                curY += (rc.Height - rc.Y - totalHeight * scale / 1000) / (lineCount - 1);
                         }
                     }
                     curX = rc.X + maxWidth;
@@ -949,12 +943,12 @@ namespace JalvoRia.ExcelCreator.Xlsx
                     }
                 }
 
-                bool bolP = false;
+                bool skip = false;
                 int baseOffset = 0;
                 Point[] linePoints = new Point[2];
                 linePoints[0] = new Point(int.MaxValue, int.MaxValue);
                 linePoints[1] = new Point(int.MaxValue, int.MaxValue);
-                int Thick = nHeight[j] * 110;
+                int penWidth = nHeight[j] * 110;
                 bool isContinue = true;
                 double remainder = 0;
                 drawCount = 0;
@@ -971,7 +965,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                         case 0x03:
                             {
-                                bolP = true;
+                                skip = true;
                                 break;
                             }
 
@@ -1040,28 +1034,28 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     newStyle = System.Drawing.FontStyle.Regular;
                                     if ((oldfStyle & 1) != 0) newStyle |= System.Drawing.FontStyle.Bold;
                                     if ((oldfStyle & 2) != 0) newStyle |= System.Drawing.FontStyle.Italic;
-                                    if ((oldfStyle & 4) != 0 && olsfStyle == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
+                                    if ((oldfStyle & 4) != 0 && strikeLine == 0) newStyle |= System.Drawing.FontStyle.Strikeout;
                                     oldFont.Dispose();
-                                    size = (int)(dpiX * zoom / 100 * dfSize / 72 * psizeKey / 1000);
+                                    size = (int)(dpiX * zoom / 100 * dfSize / 72 * scale / 1000);
                                     oldFont = GetFontObject(oldfName, (size > 0) ? size : 1, newStyle, System.Drawing.GraphicsUnit.Pixel, SJIS_Mode ? (byte)128 : (byte)0);
                                 }
 
                                 if (fGridFix && oldfULine == 0)
                                 {
-                                    m = new Size();
-                                    foreach (Size s in psize[j])
+                                    charSize = new Size();
+                                    foreach (Size s in charSizes[j])
                                     {
-                                        m.Width += s.Width * psizeKey / 1000;
-                                        m.Height = Math.Max(s.Height * psizeKey / 1000, m.Height);
+                                        charSize.Width += s.Width * scale / 1000;
+                                        charSize.Height = Math.Max(s.Height * scale / 1000, charSize.Height);
                                     }
                                 }
                                 else
                                 {
-                                    m.Width = psize[j][drawCount].Width * psizeKey / 1000;
-                                    m.Height = psize[j][drawCount].Height * psizeKey / 1000;
+                                    charSize.Width = charSizes[j][drawCount].Width * scale / 1000;
+                                    charSize.Height = charSizes[j][drawCount].Height * scale / 1000;
                                 }
-                                if (m.Width <= 0) m.Width = 1;
-                                if (m.Height <= 0) m.Height = 1;
+                                if (charSize.Width <= 0) charSize.Width = 1;
+                                if (charSize.Height <= 0) charSize.Height = 1;
 
                                 drawCount++;
 
@@ -1069,14 +1063,14 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     baseOffset = 0;
                                 else
                                 {
-                                    baseOffset = nHeight[j] * psizeKey / 1000 - m.Height;
+                                    baseOffset = nHeight[j] * scale / 1000 - charSize.Height;
                                     if (((oldfStyle & 16) == 0)
                                         && ((nScript[j] & 16) != 0))
                                         baseOffset -= nHeight[j] * 2 / 10;
                                 }
                                 int vposX;
                                 int vposY;
-                                if (bolP == false)
+                                if (skip == false)
                                 {
                                     if (alcO97 > 0 && alcO97 <= 90)
                                     {
@@ -1089,13 +1083,13 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         }
                                         vposY = rc.Height - (int)(nHeight[j] * Math.Cos(alcO97 * 2 * dblPai / 360));
                                         vposY -= (int)(Math.Sin(alcO97 * 2 * dblPai / 360) * curX);
-                                        if (oldfULine != 0 || olsfStyle != 0)
+                                        if (oldfULine != 0 || strikeLine != 0)
                                         {
                                             if (linePoints[0].X == int.MaxValue)
                                                 linePoints[0] = new Point(vposX + (int)(Math.Cos((90 - alcO97) * 2 * dblPai / 360) * nHeight[j]),
                                                     vposY + (int)(Math.Sin((90 - alcO97) * 2 * dblPai / 360) * nHeight[j]));
-                                            linePoints[1] = new Point(vposX + (int)(Math.Cos(-alcO97 * 2 * dblPai / 360) * m.Width),
-                                                vposY + (int)(Math.Sin(-alcO97 * 2 * dblPai / 360) * m.Width));
+                                            linePoints[1] = new Point(vposX + (int)(Math.Cos(-alcO97 * 2 * dblPai / 360) * charSize.Width),
+                                                vposY + (int)(Math.Sin(-alcO97 * 2 * dblPai / 360) * charSize.Width));
                                             linePoints[1] = new Point(linePoints[1].X + (int)(Math.Cos((90 - alcO97) * 2 * dblPai / 360) * nHeight[j]),
                                                 linePoints[1].Y + (int)(Math.Sin((90 - alcO97) * 2 * dblPai / 360) * nHeight[j]));
                                         }
@@ -1107,21 +1101,21 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         else
                                         {
                                             vposX = rc.Width - (int)(untilN * Math.Sin((180 - alcO97) * 2 * dblPai / 360)) -
-                                                        (int)(curY * psizeKey / 1000 /
+                                                        (int)(curY * scale / 1000 /
                                                         Math.Cos((180 - alcO97) * 2 * dblPai / 360));
                                             vposX += (int)(Math.Sin((180 - alcO97) * 2 * dblPai / 360) * curX);
                                         }
                                         vposY = rc.Height - (int)(untilN * Math.Cos((180 - alcO97) * 2 * dblPai / 360)) -
-                                                  (int)(nHeight[j] * psizeKey / 1000 *
+                                                  (int)(nHeight[j] * scale / 1000 *
                                                            Math.Sin((180 - alcO97) * 2 * dblPai / 360));
                                         vposY += (int)(Math.Cos((180 - alcO97) * 2 * dblPai / 360) * curX);
-                                        if (oldfULine != 0 || olsfStyle != 0)
+                                        if (oldfULine != 0 || strikeLine != 0)
                                         {
                                             if (linePoints[0].X == int.MaxValue)
                                                 linePoints[0] = new Point(vposX + (int)(Math.Cos(alcO97 * 2 * dblPai / 360) * nHeight[j]),
                                                     vposY + (int)(Math.Sin(alcO97 * 2 * dblPai / 360) * nHeight[j]));
-                                            linePoints[1] = new Point(vposX + (int)(Math.Cos((alcO97 - 90) * 2 * dblPai / 360) * m.Width),
-                                                vposY + (int)(Math.Sin((alcO97 - 90) * 2 * dblPai / 360) * m.Width));
+                                            linePoints[1] = new Point(vposX + (int)(Math.Cos((alcO97 - 90) * 2 * dblPai / 360) * charSize.Width),
+                                                vposY + (int)(Math.Sin((alcO97 - 90) * 2 * dblPai / 360) * charSize.Width));
                                             linePoints[1] = new Point(linePoints[1].X + (int)(Math.Cos(alcO97 * 2 * dblPai / 360) * nHeight[j]),
                                                 linePoints[1].Y + (int)(Math.Sin(alcO97 * 2 * dblPai / 360) * nHeight[j]));
                                         }
@@ -1141,7 +1135,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                                         vposX = (int)(Math.Cos(nRad + angle * 2 * dblPai / 360) * dblLen) + rc.X + aXY[0].X;
                                         vposY = (int)(Math.Sin(nRad + angle * 2 * dblPai / 360) * dblLen) + rc.Y + aXY[0].Y;
-                                        if ((oldfULine != 0) || (olsfStyle != 0))
+                                        if ((oldfULine != 0) || (strikeLine != 0))
                                         {
                                             aXY[1] = new Point(curX - rc.X, curY - rc.Y);
                                             nRad = GetRadian(aXY, 0);
@@ -1156,8 +1150,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                             if (linePoints[0].X == int.MaxValue)
                                                 linePoints[0] = new Point(x2 + (int)(Math.Cos((angle + 90) * 2 * dblPai / 360) * nHeight[j]),
                                                     y2 + (int)(Math.Sin((angle + 90) * 2 * dblPai / 360) * nHeight[j]));
-                                            linePoints[1] = new Point(x2 + (int)(Math.Cos(angle * 2 * dblPai / 360) * m.Width),
-                                                y2 + (int)(Math.Sin(angle * 2 * dblPai / 360) * m.Width));
+                                            linePoints[1] = new Point(x2 + (int)(Math.Cos(angle * 2 * dblPai / 360) * charSize.Width),
+                                                y2 + (int)(Math.Sin(angle * 2 * dblPai / 360) * charSize.Width));
                                             linePoints[1] = new Point(linePoints[1].X + (int)(Math.Cos((angle + 90) * 2 * dblPai / 360) * nHeight[j]),
                                                 linePoints[1].Y + (int)(Math.Sin((angle + 90) * 2 * dblPai / 360) * nHeight[j]));
                                         }
@@ -1166,14 +1160,14 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     {
                                         vposX = curX;
                                         vposY = curY + baseOffset;
-                                        if ((oldfULine != 0) || (olsfStyle != 0))
+                                        if ((oldfULine != 0) || (strikeLine != 0))
                                         {
                                             int shiftX = nLWidth[tx] * 2 / 3;
                                             if (linePoints[0].X == int.MaxValue)
                                             {
-                                                linePoints[0] = new Point(curX + shiftX, curY + nHeight[j] * psizeKey / 1000);
+                                                linePoints[0] = new Point(curX + shiftX, curY + nHeight[j] * scale / 1000);
                                             }
-                                            linePoints[1] = new Point(curX + m.Width + shiftX, linePoints[0].Y);
+                                            linePoints[1] = new Point(curX + charSize.Width + shiftX, linePoints[0].Y);
                                         }
                                     }
                                     Region oldRegion = graphics.Graphics.Clip;
@@ -1185,31 +1179,31 @@ namespace JalvoRia.ExcelCreator.Xlsx
 
                                     int dx = 0;
                                     int dy = 0;
-                                    double angle1 = 0;
-                                    Point point1 = new Point(vposX, vposY);
+                                    double rotateAngle = 0;
+                                    Point origin = new Point(vposX, vposY);
                                     if (alcO97 > 0 && alcO97 <= 90)
-                                        angle1 = -alcO97;
+                                        rotateAngle = -alcO97;
                                     else if (alcO97 != 0)
-                                        angle1 = alcO97 - 90;
+                                        rotateAngle = alcO97 - 90;
                                     else if (angle != 0)
-                                        angle1 = angle;
+                                        rotateAngle = angle;
 
                                     Matrix oldMatrix = graphics.Transform;
-                                    if (angle1 != 0)
+                                    if (rotateAngle != 0)
                                     {
                                         Matrix matrix = new Matrix();
-                                        matrix.RotateAt((float)angle1, point1, MatrixOrder.Prepend);
+                                        matrix.RotateAt((float)rotateAngle, origin, MatrixOrder.Prepend);
                                         graphics.Transform = matrix;
                                         matrix.Dispose();
-                                        dx = (int)(offset.X * Math.Cos(-angle1 * dblPai / 180) -
-                                                        offset.Y * Math.Sin(-angle1 * dblPai / 180));
-                                        dy = (int)(offset.X * Math.Sin(-angle1 * dblPai / 180) +
-                                                        offset.Y * Math.Cos(-angle1 * dblPai / 180));
+                                        dx = (int)(offset.X * Math.Cos(-rotateAngle * dblPai / 180) -
+                                                        offset.Y * Math.Sin(-rotateAngle * dblPai / 180));
+                                        dy = (int)(offset.X * Math.Sin(-rotateAngle * dblPai / 180) +
+                                                        offset.Y * Math.Cos(-rotateAngle * dblPai / 180));
                                     }
                                     if (graphics.GraphicsMode == GraphicsMode.Pdf)
                                     {
                                         size = (int)(oldFont.Size * 72f / dpiY);
-                                        GetFontObject(oldFont.Name, (float)((size > 0) ? size : 1), oldFont.Style).Dispose();
+                                        GetFontObject(oldFont.Name, (size > 0) ? size : 1, oldFont.Style).Dispose();
                                     }
                                     SolidBrush brush = new SolidBrush(color);
                                     if (fGridFix && oldfULine == 0)
@@ -1269,7 +1263,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                             {
                                                 doubly = true;
                                             }
-                                            posX += m.Width;
+                                            posX += charSize.Width;
                                             if (alcH == 5)
                                             {
                                                 if ((doubly) && (j != lineCount - 1) && (nULine[j] == 0))
@@ -1285,7 +1279,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                                 }
                                             }
 
-                                            if (posX > clip.X && vposX + dx < clip.Width && vposY + dy + m.Height > clip.Y && vposY + dy < clip.Height)
+                                            if (posX > clip.X && vposX + dx < clip.Width && vposY + dy + charSize.Height > clip.Y && vposY + dy < clip.Height)
                                             {
                                                 graphics.DrawString(textStr, oldFont, brush, (vposX + dx), (vposY + dy));
                                             }
@@ -1293,32 +1287,31 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                     }
 
                                     brush.Dispose();
-                                    if ((angle1 != 0))
+                                    if (rotateAngle != 0)
                                         graphics.Transform = oldMatrix;
                                     oldMatrix.Dispose();
-                                    if ((olsfStyle) != 0)
+                                    if (strikeLine != 0)
                                     {
-                                        double dblX = System.Math.Atan((double)((linePoints[1].Y - linePoints[0].Y)) /
-                                                                        (double)((linePoints[1].X - linePoints[0].X))) + 3.1415926535897932384626433832795 / 2;
-                                        Point[] oP;
-                                        oP = new Point[2];
-                                        oP[0].X = linePoints[0].X - (int)(Math.Cos(dblX) * nHeight[j] * psizeKey / 1000.0 / 2);
-                                        oP[0].Y = linePoints[0].Y - (int)(Math.Sin(dblX) * nHeight[j] * psizeKey / 1000.0 / 2);
-                                        oP[1].X = linePoints[1].X - (int)(Math.Cos(dblX) * nHeight[j] * psizeKey / 1000.0 / 2);
-                                        oP[1].Y = linePoints[1].Y - (int)(Math.Sin(dblX) * nHeight[j] * psizeKey / 1000.0 / 2);
-                                        Thick = (int)(oldfPoint * 12700 / 10);
-                                        PolylineEx(oP, 2, Thick, 1u, color, Color.White, null);
+                                        double normalAngle = System.Math.Atan((double)(linePoints[1].Y - linePoints[0].Y) /
+                                                                        (linePoints[1].X - linePoints[0].X)) + dblPai / 2;
+                                        Point[] strikePoints = new Point[2];
+                                        strikePoints[0].X = linePoints[0].X - (int)(Math.Cos(normalAngle) * nHeight[j] * scale / 1000.0 / 2);
+                                        strikePoints[0].Y = linePoints[0].Y - (int)(Math.Sin(normalAngle) * nHeight[j] * scale / 1000.0 / 2);
+                                        strikePoints[1].X = linePoints[1].X - (int)(Math.Cos(normalAngle) * nHeight[j] * scale / 1000.0 / 2);
+                                        strikePoints[1].Y = linePoints[1].Y - (int)(Math.Sin(normalAngle) * nHeight[j] * scale / 1000.0 / 2);
+                                        penWidth = (int)(oldfPoint * 12700 / 10);
+                                        PolylineEx(strikePoints, 2, penWidth, 1, color, Color.White, null);
                                     }
-                                    if ((oldfULine) != 0)
+                                    if (oldfULine != 0)
                                     {
-                                        Thick = (int)(oldfPoint * 12700 / 10);
+                                        penWidth = (int)(oldfPoint * 12700 / 10);
                                         if (oldfULine == 2)
                                         {
-                                            PolylineEx(linePoints, 2, Thick * 2, 33u, color, Color.White, null);
+                                            PolylineEx(linePoints, 2, penWidth * 2, 0x21, color, Color.White, null);
                                         }
                                         else
                                         {
-                                            PolylineEx(linePoints, 2, Thick, 1u, color, Color.White, null);
+                                            PolylineEx(linePoints, 2, penWidth, 1, color, Color.White, null);
                                         }
                                         linePoints[0] = linePoints[1];
                                     }
@@ -1342,8 +1335,8 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                 }
                                 if (count > 1)
                                     shift = 0;
-                                if (m.Width - shift > 0)
-                                    curX += m.Width - shift;
+                                if (charSize.Width - shift > 0)
+                                    curX += charSize.Width - shift;
                                 else
                                     curX++;
                                 if (fSFit != 0)
@@ -1377,7 +1370,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
                                         curX += (rc.Width - rc.X - lineWidth - margin - 2 * maxWidth) / ((nGap[j] <= 0) ? 1 : nGap[j]);
                                     }
                                 }
-                                bolP = false;
+                                skip = false;
                                 break;
                             }
                     }
