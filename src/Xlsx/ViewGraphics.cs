@@ -38,7 +38,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 		/// <summary>
 		/// マスク処理で透過色を指定しない場合に使う
 		/// </summary>
-		private bool disableTransParent;
+		private bool disableTransparent;
 
 		/// <summary>
 		/// 描画範囲
@@ -826,7 +826,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					break;
 				case GraphicsMode.Pdf:
 					bin = new JalvoRia.PDF.ImageBinary(imageData, iType);
-					JalvoRia.PDF.Objects.ImageObject img = this.document.Resources.GetImageObject(bin, this.disableTransParent);
+					JalvoRia.PDF.Objects.ImageObject img = this.document.Resources.GetImageObject(bin, this.disableTransparent);
 					img.EmbedFormat = this.imageType;
 					if (img.TransparentImage)
 					{
@@ -864,7 +864,7 @@ namespace JalvoRia.ExcelCreator.Xlsx
 					break;
 				case GraphicsMode.Pdf:
 					bin = new JalvoRia.PDF.ImageBinary(imageData, iType);
-					JalvoRia.PDF.Objects.ImageObject img = this.document.Resources.GetImageObject(bin, this.disableTransParent);
+					JalvoRia.PDF.Objects.ImageObject img = this.document.Resources.GetImageObject(bin, this.disableTransparent);
 					img.EmbedFormat = this.imageType;
 					if (img.TransparentImage)
 					{

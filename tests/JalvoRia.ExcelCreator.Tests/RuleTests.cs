@@ -6,7 +6,7 @@ using Xunit;
 namespace JalvoRia.ExcelCreator.Tests
 {
     /// <summary>
-    /// The rules that the drawing jobs rest on.
+    /// The rules that the drawing rests on.
     /// </summary>
     public class RuleTests
     {
